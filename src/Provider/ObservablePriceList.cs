@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
+using System.Linq;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.ViewModel;
+
+namespace com.rentalia.Modules.ExprCRM.Provider {
+    /// <summary>
+    /// Single shared instance: Items holds the price list of the customer last passed to Filter,
+    /// and AllItems holds the last-used prices across all customers.
+    /// </summary>
+    [Export(typeof(ObservablePriceList))]
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    public class ObservablePriceList : NotificationObject {
+
+        IEventAggregator eventAggregator;
+        com.rentalia.Modules.ExprCRM.Services.PriceListService priceListService;
+        com.rentalia.Modules.ExprCRM.Services.LastPriceListService lastPriceListService;
+
+        public ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> Items { get; set; }
+        public ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> AllItems { get; private set; }
+
+        [ImportingConstructor]
+        public ObservablePriceList(
+            com.rentalia.Modules.ExprCRM.Services.PriceListService priceListService,
+            com.rentalia.Modules.ExprCRM.Services.LastPriceListService lastPriceListService,
+            IEventAggregator eventAggregator) {
+
+            this.priceListService = priceListService;
+            this.lastPriceListService = lastPriceListService;
+            this.eventAggregator = eventAggregator;
+
+            Items = new ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice>();
+            AllItems = this.lastPriceListService.Fills();
+        }
+
+        public ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> Filter(com.rentalia.Modules.ExprCRM.Models.Customer customer) {
+            // Items is cleared and refilled in place rather than replaced, so existing bindings to
+            // the collection stay valid.
+            Items.Clear();
+            ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> list = priceListService.Fills(customer);
+            Array.ForEach(list.ToArray(), delegate(com.rentalia.Modules.ExprCRM.Models.RefPrice item) {
+                Items.Add(item);
+            });
+            RaisePropertyChanged(() => Items);
+            return Items;
+        }
+
+        private void AddNew(com.rentalia.Modules.ExprCRM.Models.Customer user, com.rentalia.Modules.ExprCRM.Models.RefPrice price, bool checkIfExists = true) {
+            if (checkIfExists) {
+                if (this.Exists(price.Barcode)) {
+                    return;
+                }
+            }
+            // New prices go to the top of the list; AllItems gains one entry per barcode and is
+            // never given a duplicate.
+            this.Items.Insert(0,price);
+            if (AllItems.FirstOrDefault(i => i.Barcode.Equals(price.Barcode)) == null) {
+                AllItems.Add(price);
+            }
+            RaisePropertyChanged(() => Items);
+        }
+
+        public void Remove(com.rentalia.Modules.ExprCRM.Models.Customer user, com.rentalia.Modules.ExprCRM.Models.RefPrice price) {
+            priceListService.Remove(user, price);
+            this.Items.Remove(price);
+            RaisePropertyChanged(() => Items);
+        }
+
+        /// <summary>
+        /// Saves to both the customer's price list and the last-price store first, then updates the
+        /// matching item in place or adds it. The existence check is skipped because Find has just
+        /// returned no match.
+        /// </summary>
+        public void Update(com.rentalia.Modules.ExprCRM.Models.Customer user, com.rentalia.Modules.ExprCRM.Models.RefPrice price) {
+            priceListService.Save(user, price);
+            lastPriceListService.Save(price);
+            var old = this.Find(price.Barcode);
+            if (old != null) {
+                old.Fill(price);
+            } else {
+                this.AddNew(user, price, false);
+            }
+        }
+
+        public com.rentalia.Modules.ExprCRM.Models.RefPrice Find(string barcode) {
+            // Returns the first item with that barcode, or null if there is none; a null Barcode
+            // on an item throws.
+            return this.Items.FirstOrDefault(u => u.Barcode.Equals(barcode));
+        }
+
+        public bool Exists(string barcode) {
+            return this.Find(barcode) != null;
+        }
+
+    }
+
+}

@@ -1,0 +1,161 @@
+using System.ComponentModel.Composition;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using System.Collections.ObjectModel;
+using System;
+using com.rentalia.Modules.ExprCRM.Models;
+
+namespace com.rentalia.Modules.ExprCRM.Services
+{
+    /// <summary>
+    /// One shared instance for the application; it keeps each price list as one XML file named
+    /// after its Barcode in a LastPriceList folder under the temp path.
+    /// </summary>
+    [Export(typeof(LastPriceListService))]
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    public class LastPriceListService
+    {
+        public LastPriceListService()
+        {
+        }
+
+        private string DataPath = System.IO.Path.GetTempPath();
+
+        public ObservableCollection<RefPrice> Fills()
+        {
+            // A missing folder means no saved lists, so an empty collection is returned instead of
+            // an error.
+            var dataFolder = string.Format(@"{0}{1}\{2}\LastPriceList", DataPath, "demo-courier", "Customers");
+            if (!Directory.Exists(dataFolder))
+            {
+                return new ObservableCollection<RefPrice>();
+            }
+
+            // The file name without ".xml" is taken as the barcode and passed back to Load, so a
+            // file's name must equal the Barcode it was saved under.
+            var users = new ObservableCollection<RefPrice>(Directory.GetFiles(dataFolder, "*.xml", SearchOption.TopDirectoryOnly)
+                .Select(file => new FileInfo(file))
+                .Select(info => info.Name.Replace(".xml", string.Empty))
+                .Select(id => Load(id))
+                .ToList());
+
+            return users;
+        }
+
+        public RefPrice Load(string barcode)
+        {
+            // Returns null when no file exists for this barcode.
+            var dataFilePath = string.Format(@"{0}{1}\{2}\LastPriceList\{3}.xml", DataPath, "demo-courier", "Customers", barcode);
+            if (!File.Exists(dataFilePath))
+            {
+                return null;
+            }
+
+            var xmlDoc = XDocument.Load(dataFilePath);
+            // Expects a Data root holding one Price element; a file of another shape throws here.
+            var nodeCols = xmlDoc.Element("Data").Element("Price");
+
+            var price = new RefPrice();
+
+            if (nodeCols.Attribute("Code") != null)
+            {
+                price.Code = nodeCols.Attribute("Code").Value;
+            }
+
+            if (nodeCols.Attribute("Barcode") != null)
+            {
+                price.Barcode = nodeCols.Attribute("Barcode").Value;
+            }
+
+            if (nodeCols.Attribute("Address") != null)
+            {
+                price.Address = nodeCols.Attribute("Address").Value;
+            }
+
+            // Missing attributes keep the RefPrice defaults; present numbers are parsed with the
+            // current culture and throw if they do not parse.
+            if (nodeCols.Attribute("FirstKG") != null)
+            {
+                price.FirstKG = double.Parse(nodeCols.Attribute("FirstKG").Value);
+            }
+
+            if (nodeCols.Attribute("FirstPrice") != null)
+            {
+                price.FirstPrice = double.Parse(nodeCols.Attribute("FirstPrice").Value);
+            }
+
+            if (nodeCols.Attribute("RemainKG") != null)
+            {
+                price.RemainKG = double.Parse(nodeCols.Attribute("RemainKG").Value);
+            }
+
+            if (nodeCols.Attribute("RemainPrice") != null)
+            {
+                price.RemainPrice = double.Parse(nodeCols.Attribute("RemainPrice").Value);
+            }
+
+            return price;
+        }
+
+        public void Save(RefPrice price)
+        {
+            // The folder is created on first save.
+            var dataFolder = string.Format(@"{0}{1}\{2}\LastPriceList", DataPath, "demo-courier", "Customers");
+            if (!Directory.Exists(dataFolder))
+            {
+                Directory.CreateDirectory(dataFolder);
+            }
+
+            var dataFilePath = string.Format(@"{0}{1}\{2}\LastPriceList\{3}.xml", DataPath, "demo-courier", "Customers", price.Barcode);
+
+            // An existing file is reloaded but its Data content is cleared, so each file always
+            // holds exactly one Price element.
+            XDocument xmlDoc = File.Exists(dataFilePath) ? XDocument.Load(dataFilePath) : new XDocument();
+            XElement nodeCols = xmlDoc.Element("Data");
+            if (nodeCols == null)
+            {
+                nodeCols = new XElement("Data");
+                xmlDoc.Add(nodeCols);
+            }
+            else
+            {
+                nodeCols.RemoveAll();
+            }
+
+            // Numbers are written with invariant formatting while Load parses with the current
+            // culture, so the two must agree for a round trip to work.
+            XElement node = new XElement("Price",
+                                         new XAttribute("Code", price.Code),
+                                         new XAttribute("Barcode", price.Barcode),
+                                         new XAttribute("Address", price.Address),
+                                         new XAttribute("FirstKG", price.FirstKG),
+                                         new XAttribute("FirstPrice", price.FirstPrice),
+                                         new XAttribute("RemainKG", price.RemainKG),
+                                         new XAttribute("RemainPrice", price.RemainPrice)
+                );
+            nodeCols.Add(node);
+
+            xmlDoc.Save(dataFilePath);
+        }
+
+        /// <summary>
+        /// Deleting a list that has no file does nothing; the folder is still created if absent.
+        /// </summary>
+        public void Remove(RefPrice price)
+        {
+            var dataFolder = string.Format(@"{0}{1}\{2}\LastPriceList", DataPath, "demo-courier", "Customers");
+            if (!Directory.Exists(dataFolder))
+            {
+                Directory.CreateDirectory(dataFolder);
+            }
+
+            var dataFilePath = string.Format(@"{0}{1}\{2}\LastPriceList\{3}.xml", DataPath, "demo-courier", "Customers", price.Barcode);
+
+            if (File.Exists(dataFilePath))
+            {
+                File.Delete(dataFilePath);
+            }
+        }
+    }
+}
