@@ -139,6 +139,37 @@ namespace com.rentalia.Modules.ExprCRM
             _font = _range.Font;
             _font.Bold = true;
         }
+        /// <summary>
+        /// 启动Excel, 新建工作簿, 取第一个工作表并以SheetName命名
+        /// </summary>
+        private void CreateExcelRef()
+        {
+            _excelApp = new Microsoft.Office.Interop.Excel.Application();
+            _books = (Workbooks)_excelApp.Workbooks;
+            _book = (_Workbook)(_books.Add(_optionalValue));
+            _sheets = (Sheets)_book.Worksheets;
+            _sheet = (_Worksheet)(_sheets.get_Item(1));
+            _sheet.Name = SheetName;
+        }
+        /// <summary>
+        /// Writes values (one row, or an object[,] grid) into the rows by columns range that starts
+        /// at startCell, and leaves _range on that range.
+        /// </summary>
+        private void AddExcelRows(string startCell, int rows, int columns, object values)
+        {
+            _range = _sheet.get_Range(startCell, _optionalValue);
+            _range = _range.get_Resize(rows, columns);
+            _range.set_Value(_optionalValue, values);
+        }
+        /// <summary>
+        /// 自动调整区域内各列的列宽
+        /// </summary>
+        private void AutoFitColumns(string startCell, int rows, int columns)
+        {
+            _range = _sheet.get_Range(startCell, _optionalValue);
+            _range = _range.get_Resize(rows, columns);
+            _range.Columns.AutoFit();
+        }
         private void ReleaseObject(object obj)
         {
             try

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Linq.Expressions;
 using System.Windows.Controls;
@@ -257,5 +258,18 @@ namespace com.rentalia.Modules.ExprCRM.Models
             if (ChangedEventHandler != null)
                 ChangedEventHandler(this, EventArgs.Empty);
         }
+    }
+
+    /// <summary>
+    /// Prism events carrying the ticket that was added, changed or removed.
+    /// </summary>
+    public class AddNewExprTicketEvent : CompositePresentationEvent<ExprTicket>
+    {
+    }
+    public class UpdateExprTicketEvent : CompositePresentationEvent<ExprTicket>
+    {
+    }
+    public class RemoveExprTicketEvent : CompositePresentationEvent<ExprTicket>
+    {
     }
 }

@@ -49,6 +49,7 @@ namespace com.rentalia.Modules.ExprCRM.Provider
             // Removal is by reference; an equal but different instance stays in Items.
             Items.Remove(user);
             RaisePropertyChanged(() => Items);
+            eventAggregator.GetEvent<RemoveCustomerEvent>().Publish(user);
         }
         public void Update(Customer user)
         {

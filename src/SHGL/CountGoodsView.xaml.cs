@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.Windows;
 using StockTraderRI.Infrastructure;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.ServiceLocation;
 namespace com.rentalia.Modules.ExprCRM.SHGL
 {
     /// <summary>

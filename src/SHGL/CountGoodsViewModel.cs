@@ -8,7 +8,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using StockTraderRI.Infrastructure;
-using StockTraderRI.Infrastructure.Models;
 using com.rentalia.Modules.ExprCRM.Models;
 using com.rentalia.Modules.ExprCRM.Services;
 using System.Windows.Input;
@@ -18,7 +17,6 @@ using System.Windows;
 using com.rentalia.Modules.ExprCRM.Provider;
 using System.Threading;
 using System.Globalization;
-using com.rentalia.Modules.ExprCRM.Modules;
 
 namespace com.rentalia.Modules.ExprCRM.SHGL {
     /// <summary>

@@ -5,18 +5,33 @@ using com.rentalia.Modules.ExprCRM.Models;
 namespace com.rentalia.Modules.ExprCRM.SHGL
 {
     /// <summary>
-    /// Interaction logic for IntroCrmView.xaml
+    /// Interaction logic for QueryGoodsView.xaml
     /// </summary>
-    [Export(typeof(IntroCrmView))]
+    [Export(typeof(QueryGoodsView))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public partial class IntroCrmView : UserControl
+    public partial class QueryGoodsView : UserControl
     {
         /// <summary>
-        /// The NonShared export gives each import its own view. The XAML holds an empty Grid.
+        /// The NonShared export gives each import its own view; the view model arrives through the
+        /// MEF property import below, after this constructor runs.
         /// </summary>
-        public IntroCrmView()
+        public QueryGoodsView()
         {
             InitializeComponent();
+        }
+        /// <summary>
+        /// MEF sets this import by assigning the view model as DataContext, so the XAML bindings
+        /// see it.
+        /// </summary>
+        [Import]
+        private QueryGoodsViewModel ViewModel
+        {
+            get { return DataContext as QueryGoodsViewModel; }
+            set { DataContext = value; }
+        }
+        public override string ToString()
+        {
+            return ViewModel.HeaderInfo;
         }
     }
 }

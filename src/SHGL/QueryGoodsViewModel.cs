@@ -6,16 +6,13 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Input;
-using com.rentalia.Modules.ExprCRM.Commands;
 using com.rentalia.Modules.ExprCRM.Models;
 using com.rentalia.Modules.ExprCRM.Services;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.ServiceLocation;
 using StockTraderRI.Infrastructure;
-using StockTraderRI.Infrastructure.Models;
 
 namespace com.rentalia.Modules.ExprCRM.SHGL
 { 

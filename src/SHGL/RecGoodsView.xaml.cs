@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using StockTraderRI.Infrastructure;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.ServiceLocation;
 namespace com.rentalia.Modules.ExprCRM.SHGL
 {
     /// <summary>

@@ -10,7 +10,7 @@ namespace com.rentalia.Modules.ExprCRM.Services
 {
     /// <summary>
     /// One shared instance. Each ticket lives in
-    /// &lt;temp&gt;\sample-courier\Customers\&lt;Code&gt;\&lt;TicketCode&gt;.xml, and settled
+    /// &lt;temp&gt;ralmelix-express\Customers\&lt;Code&gt;\&lt;TicketCode&gt;.xml, and settled
     /// copies go to Customers\Settles\&lt;Code&gt;\.
     /// </summary>
     [Export(typeof(ExprTicketService))]
@@ -34,19 +34,19 @@ namespace com.rentalia.Modules.ExprCRM.Services
             // Both folders are created either way. The file is copied only when Checkouted, and
             // File.Copy throws if Save has not written it yet. An earlier settled copy is
             // overwritten.
-            string settlesDirectory = string.Format("{0}{1}\\{2}\\{3}", DataPath, "sample-courier", "Customers\\Settles", customer.Code);
+            string settlesDirectory = string.Format("{0}{1}\\{2}\\{3}", DataPath, "ralmelix-express", "Customers\\Settles", customer.Code);
             if (!Directory.Exists(settlesDirectory))
             {
                 Directory.CreateDirectory(settlesDirectory);
             }
-            string settles = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "sample-courier", "Customers\\Settles", customer.Code, ticket.TicketCode);
+            string settles = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers\\Settles", customer.Code, ticket.TicketCode);
 
-            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "sample-courier", "Customers", customer.Code);
+            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "ralmelix-express", "Customers", customer.Code);
             if (!Directory.Exists(fullpath))
             {
                 Directory.CreateDirectory(fullpath);
             }
-            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "sample-courier", "Customers", customer.Code, ticket.TicketCode);
+            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", customer.Code, ticket.TicketCode);
             if (userfull != null && ticket.Checkouted)
             {
                 File.Copy(userfull, settles, true);
@@ -57,7 +57,7 @@ namespace com.rentalia.Modules.ExprCRM.Services
         public ObservableCollection<ExprTicket> Fills(Customer customer)
         {
             // A missing folder yields an empty list without creating the folder.
-            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "sample-courier", "Customers", customer.Code);
+            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "ralmelix-express", "Customers", customer.Code);
             if (!Directory.Exists(fullpath))
             {
                 return new ObservableCollection<ExprTicket>();
@@ -79,7 +79,7 @@ namespace com.rentalia.Modules.ExprCRM.Services
             if (string.IsNullOrWhiteSpace(ticketCode))
                 return null;
 
-            string path = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "sample-courier", "Customers", customer.Code, ticketCode);
+            string path = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", customer.Code, ticketCode);
             if (!File.Exists(path))
                 return null;
 
@@ -135,12 +135,12 @@ namespace com.rentalia.Modules.ExprCRM.Services
             {
                 throw new ArgumentNullException("user");
             }
-            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "sample-courier", "Customers", user.Code);
+            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "ralmelix-express", "Customers", user.Code);
             if (!Directory.Exists(fullpath))
             {
                 Directory.CreateDirectory(fullpath);
             }
-            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "sample-courier", "Customers", user.Code, ticket.TicketCode);
+            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", user.Code, ticket.TicketCode);
 
             // An existing file is reused, but RemoveAll clears Data's attributes and children, so
             // a file holds exactly one Ticket.
@@ -180,12 +180,12 @@ namespace com.rentalia.Modules.ExprCRM.Services
         /// </summary>
         public void Remove(Customer user, ExprTicket ticket)
         {
-            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "sample-courier", "Customers", user.Code);
+            string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "ralmelix-express", "Customers", user.Code);
             if (!Directory.Exists(fullpath))
             {
                 Directory.CreateDirectory(fullpath);
             }
-            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "sample-courier", "Customers", user.Code, ticket.TicketCode);
+            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", user.Code, ticket.TicketCode);
 
             if (File.Exists(userfull))
             {
