@@ -128,6 +128,7 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             txtDest.Text = ViewModel.EditTicket.Destination;
+            lstDest.Visibility = System.Windows.Visibility.Visible;
         }
 
         private void lstDest_SelectionChanged(object sender, SelectionChangedEventArgs e)
