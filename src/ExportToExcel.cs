@@ -45,11 +45,19 @@ namespace com.rentalia.Modules.ExprCRM
             }
             catch (Exception ex)
             {
+                // Excel started but not yet shown is closed, without asking to save the workbook.
+                if (_excelApp != null && !_excelApp.Visible)
+                {
+                    _excelApp.DisplayAlerts = false;
+                    _excelApp.Quit();
+                }
                 MessageBox.Show(ex.Message);
             }
             finally
             {
                 // 释放内存
+                ReleaseObject(_font);
+                ReleaseObject(_range);
                 ReleaseObject(_sheet);
                 ReleaseObject(_sheets);
                 ReleaseObject(_book);

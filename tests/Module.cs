@@ -1,5 +1,8 @@
+using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Globalization;
+using System.Threading;
 using com.rentalia.Modules.ExprCRM.Models;
 using com.rentalia.Modules.ExprCRM.Provider;
 using com.rentalia.Modules.ExprCRM.Services;
@@ -39,6 +42,23 @@ namespace com.rentalia.Modules.ExprCRM.Tests
         public static ExprTicket NewTicket(string code, double price)
         {
             return new ExprTicket { TicketCode = code, Price = price, Destination = "100001", DestDescription = "Beijing" };
+        }
+
+        /// <summary>
+        /// Reads under a culture whose decimal separator is a comma, as on a machine set to German.
+        /// </summary>
+        public static T UnderCommaCulture<T>(Func<T> read)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return read();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

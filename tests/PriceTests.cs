@@ -19,12 +19,15 @@ namespace com.rentalia.Modules.ExprCRM.Tests
             price.Code = "PRC1";
             price.Barcode = "PRC1B";
             price.Address = "Shanghai";
+            price.FirstKG = 0.5;
 
             prices.Update(customer, price);
             prices.Filter(customer);
 
             Assert.Equal("Shanghai", container.GetExportedValue<PriceListService>().Load(customer, "PRC1B").Address);
             Assert.Equal("Shanghai", container.GetExportedValue<LastPriceListService>().Load("PRC1B").Address);
+            Assert.Equal(0.5, Module.UnderCommaCulture(() => container.GetExportedValue<PriceListService>().Load(customer, "PRC1B")).FirstKG);
+            Assert.Equal(0.5, Module.UnderCommaCulture(() => container.GetExportedValue<LastPriceListService>().Load("PRC1B")).FirstKG);
             var listed = Assert.Single(prices.Items);
             Assert.Equal("PRC1", listed.Code);
 

@@ -15,7 +15,7 @@ namespace com.rentalia.Modules.ExprCRM.Tests
             var customer = Module.NewCustomer("SET1");
             container.GetExportedValue<CustomerService>().Save(customer);
             var service = container.GetExportedValue<ExprTicketService>();
-            var inside = Module.NewTicket("SET1-IN", 12);
+            var inside = Module.NewTicket("SET1-IN", 12.5);
             var outside = Module.NewTicket("SET1-OUT", 30);
             outside.CreateDate = DateTime.Now.AddDays(-10);
             foreach (var ticket in new[] { inside, outside })
@@ -34,7 +34,9 @@ namespace com.rentalia.Modules.ExprCRM.Tests
 
             Assert.Equal("SET1", query.CurrentCustomer.Code);
             Assert.Equal("SET1-IN", Assert.Single(query.TicketList).TicketCode);
-            Assert.Equal(12.0.ToString("C"), query.TotalMoney);
+            Assert.Equal(12.5.ToString("C"), query.TotalMoney);
+            var settles = container.GetExportedValue<ExprTicketSettleService>();
+            Assert.Equal(12.5, Module.UnderCommaCulture(() => settles.Load(customer, "SET1-IN")).Price);
         }
     }
 }

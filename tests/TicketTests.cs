@@ -20,14 +20,21 @@ namespace com.rentalia.Modules.ExprCRM.Tests
             var tickets = container.GetExportedValue<ObservableExprTicket>();
             var row = container.GetExportedValue<SumCrmViewModel>().SumCrmToday.Single(r => r.Code == customer.Code);
 
-            var ticket = Module.NewTicket("REC1-1", 12);
+            // Priced twice, so its MetaPrice (2.5) is not its price.
+            var ticket = Module.NewTicket("REC1-1", 10);
+            ticket.Price = 12.5;
             tickets.AddNew(customer, ticket);
-            tickets.AddNew(customer, Module.NewTicket("REC1-1", 12));
+            tickets.AddNew(customer, Module.NewTicket("REC1-1", 12.5));
 
-            Assert.Equal(12, container.GetExportedValue<ExprTicketService>().Load(customer, "REC1-1").Price);
+            var service = container.GetExportedValue<ExprTicketService>();
+            Assert.Equal(12.5, Module.UnderCommaCulture(() => service.Load(customer, "REC1-1")).Price);
             Assert.Single(tickets.Items);
             Assert.Equal(1, row.TodayCount);
-            Assert.Equal(12, row.TodayTotalPrice);
+            Assert.Equal(12.5, row.TodayTotalPrice);
+
+            tickets.Update(customer, Module.NewTicket("REC1-1", 15));
+            tickets.Update(customer, Module.NewTicket("REC1-1", 15));
+            Assert.Equal(15, row.TodayTotalPrice);
 
             tickets.Remove(customer, ticket);
 

@@ -172,10 +172,10 @@ namespace com.rentalia.Modules.ExprCRM.SHGL {
         /// </summary>
         private void LoadTickets(Customer customer) {
             if (customer == null) {
-                // With no customer the list is null rather than empty; CalcTotalMoney is not run
-                // on this path, so TotalMoney keeps its previous text.
+                // With no customer the list is null rather than empty, and the total reads "0.00".
                 this.TicketList = null;
                 RaisePropertyChanged(() => this.TicketList);
+                this.CalcTotalMoney();
                 return;
             }
             var list = ticketService.Fills(customer);

@@ -161,6 +161,7 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
             {
                 TicketList = null;
                 RaisePropertyChanged(() => TicketList);
+                CalcTotalMoney();
                 return;
             }
             var alls = ticketService.Fills(customer);

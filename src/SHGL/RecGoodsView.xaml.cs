@@ -23,11 +23,12 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
 
         /// <summary>
         /// Subscribed on Loaded rather than in the constructor because ViewModel comes from the MEF
-        /// import, which is not set until after construction. Each Loaded adds another
-        /// subscription.
+        /// import, which is not set until after construction. The handler is removed first, so a
+        /// repeated Loaded keeps one subscription.
         /// </summary>
         void RecGoodsView_Loaded(object sender, RoutedEventArgs e)
         {
+            ViewModel.EditTicket.ChangedEventHandler -= new EventHandler(EditTicket_ChangedEventHandler);
             ViewModel.EditTicket.ChangedEventHandler += new EventHandler(EditTicket_ChangedEventHandler);
         }
 

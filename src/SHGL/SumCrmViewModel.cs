@@ -13,13 +13,14 @@ using com.rentalia.Modules.ExprCRM.Services;
 namespace com.rentalia.Modules.ExprCRM.SHGL {
     /// <summary>
     /// Keeps a per-customer count and price total of tickets, built once at construction and then
-    /// adjusted from ticket and customer events instead of being reloaded.
+    /// adjusted from ticket and customer events; only an update sums the customer's tickets again.
     /// </summary>
     [Export(typeof(SumCrmViewModel))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class SumCrmViewModel :NotificationObject{
         IRegionManager regionManager;
         IEventAggregator eventAggregator;
+        ExprTicketService ticketService;
 
         [ImportingConstructor]
         public SumCrmViewModel(
@@ -29,6 +30,7 @@ namespace com.rentalia.Modules.ExprCRM.SHGL {
             IEventAggregator eventAggregator) {
             this.regionManager = regionManager;
             this.eventAggregator = eventAggregator;
+            this.ticketService = ticketService;
 
             this.SumCrmToday = new ObservableCollection<TodayTotalCustom>();
             var customers = customerService.Fills();
@@ -81,9 +83,8 @@ namespace com.rentalia.Modules.ExprCRM.SHGL {
                 return;
             }
             item.TodayCount += 1;
-            // Adding uses MetaPrice, while removing subtracts Price, so the two cancel only when
-            // they are equal.
-            item.TodayTotalPrice += ticket.MetaPrice;
+            // Adding uses Price, as the starting totals and removing do.
+            item.TodayTotalPrice += ticket.Price;
         }
 
         private void OnUpdateExprTicket(ExprTicket ticket) {
@@ -94,9 +95,9 @@ namespace com.rentalia.Modules.ExprCRM.SHGL {
             if (item == null) {
                 return;
             }
-            // An update adds the ticket's MetaPrice again, with no amount taken off for the
-            // earlier value, and leaves the count unchanged.
-            item.TodayTotalPrice += ticket.MetaPrice;
+            // The event carries only the new price, so the total is summed again from the saved
+            // tickets, which hold the update; the count is unchanged.
+            item.TodayTotalPrice = ticketService.Fills(item).Sum(t => t.Price);
         }
 
         private void OnRemoveExprTicket(ExprTicket ticket) {

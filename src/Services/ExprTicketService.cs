@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using com.rentalia.Modules.ExprCRM.Models;
@@ -99,17 +100,17 @@ namespace com.rentalia.Modules.ExprCRM.Services
             }
             if (configElement.Attribute("CreateDate") != null)
             {
-                // Dates and numbers are parsed with the current culture, while XAttribute in Save
-                // writes them in XML invariant form.
-                ticket.CreateDate = DateTime.Parse(configElement.Attribute("CreateDate").Value);
+                // Dates and numbers are parsed in the XML invariant form that XAttribute in Save
+                // writes them in, whatever the current culture.
+                ticket.CreateDate = DateTime.Parse(configElement.Attribute("CreateDate").Value, CultureInfo.InvariantCulture);
             }
             if (configElement.Attribute("Weight") != null)
             {
-                ticket.Weight = double.Parse(configElement.Attribute("Weight").Value);
+                ticket.Weight = double.Parse(configElement.Attribute("Weight").Value, CultureInfo.InvariantCulture);
             }
             if (configElement.Attribute("Price") != null)
             {
-                ticket.Price = double.Parse(configElement.Attribute("Price").Value);
+                ticket.Price = double.Parse(configElement.Attribute("Price").Value, CultureInfo.InvariantCulture);
             }
             if (configElement.Attribute("Destination") != null)
             {

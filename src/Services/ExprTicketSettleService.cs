@@ -2,6 +2,7 @@ using com.rentalia.Modules.ExprCRM.Models;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -64,17 +65,17 @@ namespace com.rentalia.Modules.ExprCRM.Services
             }
             if (root.Attribute("CreateDate") != null)
             {
-                // The parses use the current culture, so a file written under another culture may
-                // not read back.
-                obj.CreateDate = DateTime.Parse(root.Attribute("CreateDate").Value);
+                // The parses use the invariant culture that Save's XAttribute writes in, so a file
+                // reads back under any culture.
+                obj.CreateDate = DateTime.Parse(root.Attribute("CreateDate").Value, CultureInfo.InvariantCulture);
             }
             if (root.Attribute("Weight") != null)
             {
-                obj.Weight = double.Parse(root.Attribute("Weight").Value);
+                obj.Weight = double.Parse(root.Attribute("Weight").Value, CultureInfo.InvariantCulture);
             }
             if (root.Attribute("Price") != null)
             {
-                obj.Price = double.Parse(root.Attribute("Price").Value);
+                obj.Price = double.Parse(root.Attribute("Price").Value, CultureInfo.InvariantCulture);
             }
             if (root.Attribute("Destination") != null)
             {

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -73,26 +74,26 @@ namespace com.rentalia.Modules.ExprCRM.Services
                 price.Address = nodeCols.Attribute("Address").Value;
             }
 
-            // Missing attributes keep the RefPrice defaults; present numbers are parsed with the
-            // current culture and throw if they do not parse.
+            // Missing attributes keep the RefPrice defaults; present numbers are parsed in the
+            // invariant culture and throw if they do not parse.
             if (nodeCols.Attribute("FirstKG") != null)
             {
-                price.FirstKG = double.Parse(nodeCols.Attribute("FirstKG").Value);
+                price.FirstKG = double.Parse(nodeCols.Attribute("FirstKG").Value, CultureInfo.InvariantCulture);
             }
 
             if (nodeCols.Attribute("FirstPrice") != null)
             {
-                price.FirstPrice = double.Parse(nodeCols.Attribute("FirstPrice").Value);
+                price.FirstPrice = double.Parse(nodeCols.Attribute("FirstPrice").Value, CultureInfo.InvariantCulture);
             }
 
             if (nodeCols.Attribute("RemainKG") != null)
             {
-                price.RemainKG = double.Parse(nodeCols.Attribute("RemainKG").Value);
+                price.RemainKG = double.Parse(nodeCols.Attribute("RemainKG").Value, CultureInfo.InvariantCulture);
             }
 
             if (nodeCols.Attribute("RemainPrice") != null)
             {
-                price.RemainPrice = double.Parse(nodeCols.Attribute("RemainPrice").Value);
+                price.RemainPrice = double.Parse(nodeCols.Attribute("RemainPrice").Value, CultureInfo.InvariantCulture);
             }
 
             return price;
@@ -123,8 +124,8 @@ namespace com.rentalia.Modules.ExprCRM.Services
                 nodeCols.RemoveAll();
             }
 
-            // Numbers are written with invariant formatting while Load parses with the current
-            // culture, so the two must agree for a round trip to work.
+            // Numbers are written with invariant formatting, which Load parses back under any
+            // culture.
             XElement node = new XElement("Price",
                                          new XAttribute("Code", price.Code),
                                          new XAttribute("Barcode", price.Barcode),

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -73,26 +74,26 @@ namespace com.rentalia.Modules.ExprCRM.Services
             }
 
 
-            // Absent attributes leave RefPrice defaults; values are parsed with the current
+            // Absent attributes leave RefPrice defaults; values are parsed in the invariant
             // culture and throw when malformed.
             if (nodeCols.Attribute("FirstKG") != null)
             {
-                price.FirstKG = double.Parse(nodeCols.Attribute("FirstKG").Value);
+                price.FirstKG = double.Parse(nodeCols.Attribute("FirstKG").Value, CultureInfo.InvariantCulture);
             }
 
             if (nodeCols.Attribute("FirstPrice") != null)
             {
-                price.FirstPrice = double.Parse(nodeCols.Attribute("FirstPrice").Value);
+                price.FirstPrice = double.Parse(nodeCols.Attribute("FirstPrice").Value, CultureInfo.InvariantCulture);
             }
 
             if (nodeCols.Attribute("RemainKG") != null)
             {
-                price.RemainKG = double.Parse(nodeCols.Attribute("RemainKG").Value);
+                price.RemainKG = double.Parse(nodeCols.Attribute("RemainKG").Value, CultureInfo.InvariantCulture);
             }
 
             if (nodeCols.Attribute("RemainPrice") != null)
             {
-                price.RemainPrice = double.Parse(nodeCols.Attribute("RemainPrice").Value);
+                price.RemainPrice = double.Parse(nodeCols.Attribute("RemainPrice").Value, CultureInfo.InvariantCulture);
             }
 
             return price;
@@ -126,7 +127,7 @@ namespace com.rentalia.Modules.ExprCRM.Services
                 nodeCols.RemoveAll();
             }
 
-            // Written with invariant number formatting; Load parses with the current culture.
+            // Written with invariant number formatting, which Load parses back.
             XElement node = new XElement("Price",
                                          new XAttribute("Code", price.Code),
                                          new XAttribute("Barcode", price.Barcode),

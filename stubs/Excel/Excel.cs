@@ -16,6 +16,16 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public bool Visible { get; set; }
+
+        public bool DisplayAlerts { get; set; }
+
+        /// <summary>
+        /// Closes every workbook unsaved; there is no Excel process here to end.
+        /// </summary>
+        public void Quit()
+        {
+            workbooks.Close();
+        }
     }
 
     public class Workbooks
@@ -30,6 +40,11 @@ namespace Microsoft.Office.Interop.Excel
             _Workbook book = new _Workbook();
             items.Add(book);
             return book;
+        }
+
+        public void Close()
+        {
+            items.Clear();
         }
     }
 
