@@ -31,15 +31,15 @@ namespace com.rentalia.Modules.ExprCRM.Models
             }
         }
 
-        private string barCode;
+        private string barcode;
         public string Barcode
         {
-            get { return barCode; }
+            get { return barcode; }
             set
             { 
-                if (barCode != value)
+                if (barcode != value)
                 { 
-                    barCode = value;
+                    barcode = value;
                     this.RaisePropertyChanged(() => this.Barcode);
                 }
             }
@@ -135,10 +135,10 @@ namespace com.rentalia.Modules.ExprCRM.Models
         /// </summary>
         public double CountPrice(double weight)
         {
-            double backW = weight - FirstKG;
-            if (backW < 0)
-                backW = 0;
-            return FirstPrice + Math.Ceiling(backW*(RemainPrice/remainKG));
+            double extraWeight = weight - FirstKG;
+            if (extraWeight < 0)
+                extraWeight = 0;
+            return FirstPrice + Math.Ceiling(extraWeight*(RemainPrice/remainKG));
         }
 
         /// <summary>

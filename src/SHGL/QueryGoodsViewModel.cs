@@ -164,12 +164,12 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
                 CalcTotalMoney();
                 return;
             }
-            var alls = ticketService.Fills(customer);
+            var tickets = ticketService.Fills(customer);
             // Keeps settled tickets created from StartDate up to one day after EndDate. With
             // EndDate at midnight this takes in the whole last day: 23:59 that day is 0.999 days
             // after.
             TicketList = new ObservableCollection<ExprTicket>(
-                alls.Where(t => t.Checkouted && t.CreateDate.Subtract(StartDate).TotalDays >= 0 && t.CreateDate.Subtract(EndDate).TotalDays <= 1));
+                tickets.Where(t => t.Checkouted && t.CreateDate.Subtract(StartDate).TotalDays >= 0 && t.CreateDate.Subtract(EndDate).TotalDays <= 1));
             RaisePropertyChanged(() => TicketList);
             CalcTotalMoney();
         }

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using StockTraderRI.Infrastructure;
 using System.ComponentModel.Composition;
+using com.rentalia.Modules.ExprCRM.Barcode;
 namespace com.rentalia.Modules.ExprCRM.SHGL
 {
     /// <summary>
@@ -224,66 +225,65 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
                 ViewModel.EditPrice.Code = barcode.Substring(barcode.Length - 6);
             }
             
-            com.rentalia.Modules.ExprCRM.Barcode.Barcodes Bar1 = new Barcode.Barcodes();
+            Barcodes encoder = new Barcodes();
             
-            Bar1.BarcodeType = com.rentalia.Modules.ExprCRM.Barcode.Barcodes.BarcodeEnum.Code39;
+            encoder.BarcodeType = Barcodes.BarcodeEnum.Code39;
             
-            Bar1.Data = ViewModel.EditPrice.Code;
-            Bar1.CheckDigit = com.rentalia.Modules.ExprCRM.Barcode.Barcodes.YesNoEnum.Yes;
-            Bar1.encode();
+            encoder.Data = ViewModel.EditPrice.Code;
+            encoder.CheckDigit = Barcodes.YesNoEnum.Yes;
+            encoder.encode();
 
             // Narrow bars are 3 units and wide bars 9, a 3:1 ratio.
-            int BarWidth = 3;
-            int DblBarWidth = BarWidth * 3;
-            string OutResult = Bar1.EncodedData;
-            string HumanText = Bar1.HumanText;
+            int barWidth = 3;
+            int wideBarWidth = barWidth * 3;
+            string encodedData = encoder.EncodedData;
+            string humanText = encoder.HumanText;
 
             mainCanvas.Children.Clear();
             
-            int OutLen = OutResult.Length;
-            // j is the running x position and k the top margin; both start 10 units from the
+            // x is the running left position and top the top margin; both start 10 units from the
             // canvas edge.
-            int j = 10;
-            int k = 10;
-            int l = 0;
-            for (int i = 0; i < OutLen; i++)
+            int x = 10;
+            int top = 10;
+            int stripe = 0;
+            for (int i = 0; i < encodedData.Length; i++)
             {
                 System.Windows.Shapes.Rectangle rec = new System.Windows.Shapes.Rectangle();
                 rec.Height = 100;
                 // Elements alternate black and white, starting with black, regardless of width.
-                if (l == 0)
+                if (stripe == 0)
                 {
-                    l = 1;
+                    stripe = 1;
                     rec.Fill = new SolidColorBrush(Colors.Black);
                 }
                 else
                 {
-                    l = 0;
+                    stripe = 0;
                     rec.Fill = new SolidColorBrush(Colors.White);
                 }
-                Canvas.SetLeft(rec, j);
-                Canvas.SetTop(rec, k);
+                Canvas.SetLeft(rec, x);
+                Canvas.SetTop(rec, top);
 
                 // 't' means a narrow element and 'w' a wide one; any other character adds a
-                // rectangle with no set width and does not advance j.
-                if (OutResult[i] == 't')
+                // rectangle with no set width and does not advance x.
+                if (encodedData[i] == 't')
                 {
-                    rec.Width = BarWidth;
+                    rec.Width = barWidth;
 
-                    j = j + BarWidth;
+                    x = x + barWidth;
                 }
-                else if (OutResult[i] == 'w')
+                else if (encodedData[i] == 'w')
                 {
-                    rec.Width = DblBarWidth;
-                    j = j + DblBarWidth;
+                    rec.Width = wideBarWidth;
+                    x = x + wideBarWidth;
                 }
                 mainCanvas.Children.Add(rec);
             }
 
-            txtData.Text = HumanText;
+            txtData.Text = humanText;
 
             TextBlock textBlock = new TextBlock();
-            textBlock.Text = HumanText;
+            textBlock.Text = humanText;
             textBlock.FontSize = 16;
             textBlock.Foreground = new SolidColorBrush(Colors.Black);
             textBlock.FontFamily = new System.Windows.Media.FontFamily("Courier New");
@@ -291,10 +291,10 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
             // centring.
             Rect r = new Rect(0, 0, 0, 0);
             textBlock.Arrange(r);
-            // Centres the text under the bars: j is the right edge after the last bar, so (j -
+            // Centres the text under the bars: x is the right edge after the last bar, so (x -
             // width) / 2 is the start x.
-            Canvas.SetLeft(textBlock, (j - textBlock.ActualWidth) / 2);
-            Canvas.SetTop(textBlock, k + 105);
+            Canvas.SetLeft(textBlock, (x - textBlock.ActualWidth) / 2);
+            Canvas.SetTop(textBlock, top + 105);
             mainCanvas.Children.Add(textBlock);
 
 
@@ -305,9 +305,9 @@ namespace com.rentalia.Modules.ExprCRM.SHGL
 
             r = new Rect(0, 0, 0, 0);
             textBlock.Arrange(r);
-            Canvas.SetLeft(textBlock, (j - textBlock.ActualWidth) / 2);
+            Canvas.SetLeft(textBlock, (x - textBlock.ActualWidth) / 2);
             // Address sits below the human-readable text at 105 units, under the 100-unit bars.
-            Canvas.SetTop(textBlock, k + 120);
+            Canvas.SetTop(textBlock, top + 120);
             mainCanvas.Children.Add(textBlock);
         }
 

@@ -40,17 +40,17 @@ namespace com.rentalia.Modules.ExprCRM.Services
             {
                 Directory.CreateDirectory(settlesDirectory);
             }
-            string settles = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers\\Settles", customer.Code, ticket.TicketCode);
+            string settledFile = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers\\Settles", customer.Code, ticket.TicketCode);
 
             string fullpath = string.Format("{0}{1}\\{2}\\{3}", DataPath, "ralmelix-express", "Customers", customer.Code);
             if (!Directory.Exists(fullpath))
             {
                 Directory.CreateDirectory(fullpath);
             }
-            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", customer.Code, ticket.TicketCode);
-            if (userfull != null && ticket.Checkouted)
+            string ticketFile = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", customer.Code, ticket.TicketCode);
+            if (ticketFile != null && ticket.Checkouted)
             {
-                File.Copy(userfull, settles, true);
+                File.Copy(ticketFile, settledFile, true);
             }
         }
 
@@ -87,42 +87,42 @@ namespace com.rentalia.Modules.ExprCRM.Services
             var doc = XDocument.Load(path);
             // The file needs a root Data with a Ticket child, or a NullReferenceException follows.
             // Absent attributes keep the ExprTicket defaults.
-            var configElement = doc.Element("Data").Element("Ticket");
+            var ticketElement = doc.Element("Data").Element("Ticket");
 
             var ticket = new ExprTicket();
-            if (configElement.Attribute("TicketCode") != null)
+            if (ticketElement.Attribute("TicketCode") != null)
             {
-                ticket.TicketCode = configElement.Attribute("TicketCode").Value;
+                ticket.TicketCode = ticketElement.Attribute("TicketCode").Value;
             }
-            if (configElement.Attribute("CustomerCode") != null)
+            if (ticketElement.Attribute("CustomerCode") != null)
             {
-                ticket.CustomerCode = configElement.Attribute("CustomerCode").Value;
+                ticket.CustomerCode = ticketElement.Attribute("CustomerCode").Value;
             }
-            if (configElement.Attribute("CreateDate") != null)
+            if (ticketElement.Attribute("CreateDate") != null)
             {
                 // Dates and numbers are parsed in the XML invariant form that XAttribute in Save
                 // writes them in, whatever the current culture.
-                ticket.CreateDate = DateTime.Parse(configElement.Attribute("CreateDate").Value, CultureInfo.InvariantCulture);
+                ticket.CreateDate = DateTime.Parse(ticketElement.Attribute("CreateDate").Value, CultureInfo.InvariantCulture);
             }
-            if (configElement.Attribute("Weight") != null)
+            if (ticketElement.Attribute("Weight") != null)
             {
-                ticket.Weight = double.Parse(configElement.Attribute("Weight").Value, CultureInfo.InvariantCulture);
+                ticket.Weight = double.Parse(ticketElement.Attribute("Weight").Value, CultureInfo.InvariantCulture);
             }
-            if (configElement.Attribute("Price") != null)
+            if (ticketElement.Attribute("Price") != null)
             {
-                ticket.Price = double.Parse(configElement.Attribute("Price").Value, CultureInfo.InvariantCulture);
+                ticket.Price = double.Parse(ticketElement.Attribute("Price").Value, CultureInfo.InvariantCulture);
             }
-            if (configElement.Attribute("Destination") != null)
+            if (ticketElement.Attribute("Destination") != null)
             {
-                ticket.Destination = configElement.Attribute("Destination").Value;
+                ticket.Destination = ticketElement.Attribute("Destination").Value;
             }
-            if (configElement.Attribute("DestDescription") != null)
+            if (ticketElement.Attribute("DestDescription") != null)
             {
-                ticket.DestDescription = configElement.Attribute("DestDescription").Value;
+                ticket.DestDescription = ticketElement.Attribute("DestDescription").Value;
             }
-            if (configElement.Attribute("Checkouted") != null)
+            if (ticketElement.Attribute("Checkouted") != null)
             {
-                ticket.Checkouted = bool.Parse(configElement.Attribute("Checkouted").Value);
+                ticket.Checkouted = bool.Parse(ticketElement.Attribute("Checkouted").Value);
             }
             // The folder's customer code always replaces the stored attribute.
             ticket.CustomerCode = customer.Code;
@@ -141,21 +141,21 @@ namespace com.rentalia.Modules.ExprCRM.Services
             {
                 Directory.CreateDirectory(fullpath);
             }
-            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", user.Code, ticket.TicketCode);
+            string ticketFile = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", user.Code, ticket.TicketCode);
 
             // An existing file is reused, but RemoveAll clears Data's attributes and children, so
             // a file holds exactly one Ticket.
-            var doc = File.Exists(userfull) ? XDocument.Load(userfull) : new XDocument();
+            var doc = File.Exists(ticketFile) ? XDocument.Load(ticketFile) : new XDocument();
 
-            var configElement = doc.Element("Data");
-            if (configElement == null)
+            var data = doc.Element("Data");
+            if (data == null)
             {
-                configElement = new XElement("Data");
-                doc.Add(configElement);
+                data = new XElement("Data");
+                doc.Add(data);
             }
             else
             {
-                configElement.RemoveAll();
+                data.RemoveAll();
             }
             // This changes the caller's ticket too.
             ticket.CustomerCode = user.Code;
@@ -170,8 +170,8 @@ namespace com.rentalia.Modules.ExprCRM.Services
                new XAttribute("Destination", ticket.Destination),
                new XAttribute("DestDescription", ticket.DestDescription),
                new XAttribute("Checkouted", ticket.Checkouted));
-            configElement.Add(node);
-            doc.Save(userfull);
+            data.Add(node);
+            doc.Save(ticketFile);
         }
 
 
@@ -186,11 +186,11 @@ namespace com.rentalia.Modules.ExprCRM.Services
             {
                 Directory.CreateDirectory(fullpath);
             }
-            string userfull = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", user.Code, ticket.TicketCode);
+            string ticketFile = string.Format("{0}{1}\\{2}\\{3}\\{4}.xml", DataPath, "ralmelix-express", "Customers", user.Code, ticket.TicketCode);
 
-            if (File.Exists(userfull))
+            if (File.Exists(ticketFile))
             {
-                File.Delete(userfull);
+                File.Delete(ticketFile);
             }
         }
     }

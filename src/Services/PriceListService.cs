@@ -34,13 +34,13 @@ namespace com.rentalia.Modules.ExprCRM.Services
 
             // Each file name without ".xml" is used as the barcode to reload, so names must match
             // the saved Barcode.
-            var users = new ObservableCollection<RefPrice>(Directory.GetFiles(dataFolder, "*.xml", SearchOption.TopDirectoryOnly)
+            var prices = new ObservableCollection<RefPrice>(Directory.GetFiles(dataFolder, "*.xml", SearchOption.TopDirectoryOnly)
                 .Select(file => new FileInfo(file))
                 .Select(info => info.Name.Replace(".xml", string.Empty))
                 .Select(id => Load(customer, id))
                 .ToList());
 
-            return users;
+            return prices;
         }
 
         public RefPrice Load(Customer customer, string barcode)
@@ -54,46 +54,46 @@ namespace com.rentalia.Modules.ExprCRM.Services
 
             var xmlDoc = XDocument.Load(dataFilePath);
             // Expects a Data root with one Price element; another shape throws.
-            var nodeCols = xmlDoc.Element("Data").Element("Price");
+            var priceElement = xmlDoc.Element("Data").Element("Price");
 
             var price = new RefPrice();
 
-            if (nodeCols.Attribute("Code") != null)
+            if (priceElement.Attribute("Code") != null)
             {
-                price.Code = nodeCols.Attribute("Code").Value;
+                price.Code = priceElement.Attribute("Code").Value;
             }
 
-            if (nodeCols.Attribute("Barcode") != null)
+            if (priceElement.Attribute("Barcode") != null)
             {
-                price.Barcode = nodeCols.Attribute("Barcode").Value;
+                price.Barcode = priceElement.Attribute("Barcode").Value;
             }
 
-            if (nodeCols.Attribute("Address") != null)
+            if (priceElement.Attribute("Address") != null)
             {
-                price.Address = nodeCols.Attribute("Address").Value;
+                price.Address = priceElement.Attribute("Address").Value;
             }
 
 
             // Absent attributes leave RefPrice defaults; values are parsed in the invariant
             // culture and throw when malformed.
-            if (nodeCols.Attribute("FirstKG") != null)
+            if (priceElement.Attribute("FirstKG") != null)
             {
-                price.FirstKG = double.Parse(nodeCols.Attribute("FirstKG").Value, CultureInfo.InvariantCulture);
+                price.FirstKG = double.Parse(priceElement.Attribute("FirstKG").Value, CultureInfo.InvariantCulture);
             }
 
-            if (nodeCols.Attribute("FirstPrice") != null)
+            if (priceElement.Attribute("FirstPrice") != null)
             {
-                price.FirstPrice = double.Parse(nodeCols.Attribute("FirstPrice").Value, CultureInfo.InvariantCulture);
+                price.FirstPrice = double.Parse(priceElement.Attribute("FirstPrice").Value, CultureInfo.InvariantCulture);
             }
 
-            if (nodeCols.Attribute("RemainKG") != null)
+            if (priceElement.Attribute("RemainKG") != null)
             {
-                price.RemainKG = double.Parse(nodeCols.Attribute("RemainKG").Value, CultureInfo.InvariantCulture);
+                price.RemainKG = double.Parse(priceElement.Attribute("RemainKG").Value, CultureInfo.InvariantCulture);
             }
 
-            if (nodeCols.Attribute("RemainPrice") != null)
+            if (priceElement.Attribute("RemainPrice") != null)
             {
-                price.RemainPrice = double.Parse(nodeCols.Attribute("RemainPrice").Value, CultureInfo.InvariantCulture);
+                price.RemainPrice = double.Parse(priceElement.Attribute("RemainPrice").Value, CultureInfo.InvariantCulture);
             }
 
             return price;
@@ -116,15 +116,15 @@ namespace com.rentalia.Modules.ExprCRM.Services
             // Reusing an existing file clears its Data node first, so one file always holds a
             // single Price.
             XDocument xmlDoc = File.Exists(dataFilePath) ? XDocument.Load(dataFilePath) : new XDocument();
-            XElement nodeCols = xmlDoc.Element("Data");
-            if (nodeCols == null)
+            XElement data = xmlDoc.Element("Data");
+            if (data == null)
             {
-                nodeCols = new XElement("Data");
-                xmlDoc.Add(nodeCols);
+                data = new XElement("Data");
+                xmlDoc.Add(data);
             }
             else
             {
-                nodeCols.RemoveAll();
+                data.RemoveAll();
             }
 
             // Written with invariant number formatting, which Load parses back.
@@ -137,7 +137,7 @@ namespace com.rentalia.Modules.ExprCRM.Services
                                          new XAttribute("RemainKG", price.RemainKG),
                                          new XAttribute("RemainPrice", price.RemainPrice)
                 );
-            nodeCols.Add(node);
+            data.Add(node);
 
             xmlDoc.Save(dataFilePath);
         }
