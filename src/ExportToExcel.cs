@@ -153,9 +153,9 @@ namespace com.rentalia.Modules.ExprCRM
         private void CreateExcelRef()
         {
             _excelApp = new Microsoft.Office.Interop.Excel.Application();
-            _books = (Workbooks)_excelApp.Workbooks;
-            _book = (_Workbook)(_books.Add(_optionalValue));
-            _sheets = (Sheets)_book.Worksheets;
+            _books = _excelApp.Workbooks;
+            _book = _books.Add(_optionalValue);
+            _sheets = _book.Worksheets;
             _sheet = (_Worksheet)(_sheets.get_Item(1));
             _sheet.Name = SheetName;
         }
@@ -193,7 +193,7 @@ namespace com.rentalia.Modules.ExprCRM
             catch (Exception ex)
             {
                 obj = null;
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
             finally
             {

@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Microsoft.Practices.Prism.ViewModel;
 using com.rentalia.Modules.ExprCRM.Models;
+using com.rentalia.Modules.ExprCRM.Services;
 using Microsoft.Practices.Prism.Events;
 
 namespace com.rentalia.Modules.ExprCRM.Provider
@@ -17,12 +18,12 @@ namespace com.rentalia.Modules.ExprCRM.Provider
     public class ObservableExprTicket : NotificationObject
     {
         private IEventAggregator eventAggregator;
-        private com.rentalia.Modules.ExprCRM.Services.ExprTicketService exprTicketService;
+        private ExprTicketService exprTicketService;
 
         public ObservableCollection<ExprTicket> Items { get; set; }
 
         [ImportingConstructor]
-        public ObservableExprTicket(com.rentalia.Modules.ExprCRM.Services.ExprTicketService exprTicketService, IEventAggregator eventAggregator)
+        public ObservableExprTicket(ExprTicketService exprTicketService, IEventAggregator eventAggregator)
         {
             this.exprTicketService = exprTicketService;
             this.eventAggregator = eventAggregator;

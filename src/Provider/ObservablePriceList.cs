@@ -5,6 +5,8 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
+using com.rentalia.Modules.ExprCRM.Models;
+using com.rentalia.Modules.ExprCRM.Services;
 
 namespace com.rentalia.Modules.ExprCRM.Provider {
     /// <summary>
@@ -16,39 +18,38 @@ namespace com.rentalia.Modules.ExprCRM.Provider {
     public class ObservablePriceList : NotificationObject {
 
         IEventAggregator eventAggregator;
-        com.rentalia.Modules.ExprCRM.Services.PriceListService priceListService;
-        com.rentalia.Modules.ExprCRM.Services.LastPriceListService lastPriceListService;
+        PriceListService priceListService;
+        LastPriceListService lastPriceListService;
 
-        public ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> Items { get; set; }
-        public ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> AllItems { get; private set; }
+        public ObservableCollection<RefPrice> Items { get; set; }
+        public ObservableCollection<RefPrice> AllItems { get; private set; }
 
         [ImportingConstructor]
         public ObservablePriceList(
-            com.rentalia.Modules.ExprCRM.Services.PriceListService priceListService,
-            com.rentalia.Modules.ExprCRM.Services.LastPriceListService lastPriceListService,
+            PriceListService priceListService,
+            LastPriceListService lastPriceListService,
             IEventAggregator eventAggregator) {
 
             this.priceListService = priceListService;
             this.lastPriceListService = lastPriceListService;
             this.eventAggregator = eventAggregator;
 
-            Items = new ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice>();
+            Items = new ObservableCollection<RefPrice>();
             AllItems = this.lastPriceListService.Fills();
         }
 
-        public ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> Filter(com.rentalia.Modules.ExprCRM.Models.Customer customer) {
+        public ObservableCollection<RefPrice> Filter(Customer customer) {
             // Items is cleared and refilled in place rather than replaced, so existing bindings to
             // the collection stay valid.
             Items.Clear();
-            ObservableCollection<com.rentalia.Modules.ExprCRM.Models.RefPrice> list = priceListService.Fills(customer);
-            Array.ForEach(list.ToArray(), delegate(com.rentalia.Modules.ExprCRM.Models.RefPrice item) {
+            Array.ForEach(priceListService.Fills(customer).ToArray(), delegate(RefPrice item) {
                 Items.Add(item);
             });
             RaisePropertyChanged(() => Items);
             return Items;
         }
 
-        private void AddNew(com.rentalia.Modules.ExprCRM.Models.Customer user, com.rentalia.Modules.ExprCRM.Models.RefPrice price, bool checkIfExists = true) {
+        private void AddNew(Customer user, RefPrice price, bool checkIfExists = true) {
             if (checkIfExists) {
                 if (this.Exists(price.Barcode)) {
                     return;
@@ -63,7 +64,7 @@ namespace com.rentalia.Modules.ExprCRM.Provider {
             RaisePropertyChanged(() => Items);
         }
 
-        public void Remove(com.rentalia.Modules.ExprCRM.Models.Customer user, com.rentalia.Modules.ExprCRM.Models.RefPrice price) {
+        public void Remove(Customer user, RefPrice price) {
             priceListService.Remove(user, price);
             this.Items.Remove(price);
             RaisePropertyChanged(() => Items);
@@ -74,7 +75,7 @@ namespace com.rentalia.Modules.ExprCRM.Provider {
         /// matching item in place or adds it. The existence check is skipped because Find has just
         /// returned no match.
         /// </summary>
-        public void Update(com.rentalia.Modules.ExprCRM.Models.Customer user, com.rentalia.Modules.ExprCRM.Models.RefPrice price) {
+        public void Update(Customer user, RefPrice price) {
             priceListService.Save(user, price);
             lastPriceListService.Save(price);
             var old = this.Find(price.Barcode);
@@ -85,7 +86,7 @@ namespace com.rentalia.Modules.ExprCRM.Provider {
             }
         }
 
-        public com.rentalia.Modules.ExprCRM.Models.RefPrice Find(string barcode) {
+        public RefPrice Find(string barcode) {
             // Returns the first item with that barcode, or null if there is none; a null Barcode
             // on an item throws.
             return this.Items.FirstOrDefault(u => u.Barcode.Equals(barcode));
